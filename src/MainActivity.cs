@@ -38,7 +38,7 @@ namespace MelsaVex
     /// The activity handles orientation and screen-size changes itself and is not recreated, so
     /// fields such as isStarted, noteMe and isWritten keep their values across rotation.
     /// </summary>
-    [Activity(Label = "TORLELIN TakeItBack", Icon = "@drawable/logo", Theme = "@style/MyTheme", ScreenOrientation = ScreenOrientation.Portrait, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
+    [Activity(Label = "TORLELIN TakeItBack", MainLauncher = true, Icon = "@drawable/logo", Theme = "@style/MyTheme", ScreenOrientation = ScreenOrientation.Portrait, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
     public class MainActivity : Activity
 	{
         public const string TAG = nameof(MainActivity);
@@ -453,7 +453,7 @@ namespace MelsaVex
             {
                 Title = "TORLELIN Welcomes You",
                 Description = letter,
-                Type = "Garlatro Message",
+                Type = "Jordan Smith Message",
                 EventDate = DateTime.Now,
                 Image = "Sign",
                 IsDeleted = false

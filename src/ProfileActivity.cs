@@ -431,7 +431,7 @@ namespace MelsaVex
 
         public async Task<byte[]> LoadBlobBytesAsync(string blobName)
         {
-            string connectionString = "DefaultEndpointsProtocol=https;AccountName=<account-name>;AccountKey=<account-key>;EndpointSuffix=core.windows.net";
+            string connectionString = GetString(Resource.String.blob_connection);
 
             // Retrieve storage account from connection string
             CloudStorageAccount storageAccount = CloudStorageAccount.Parse(connectionString);
