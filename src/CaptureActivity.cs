@@ -48,7 +48,7 @@ namespace MelsaVex
         private async void BtnSubmit_Click(object sender, EventArgs e)
         {
             int votes;
-            if (!int.TryParse(txtVotes.Text, out votes) || votes < 0)
+            if (!int.TryParse(txtVotes.Text, out votes))
             {
                 Toast.MakeText(this, "Please enter the votes", ToastLength.Short).Show();
                 return;

@@ -84,14 +84,18 @@ namespace Microsoft.WindowsAzure.MobileServices
         public IMobileServiceTableQuery<T> Where(Expression<Func<T, bool>> predicate) => new TableQuery<T>(ToListAsync, s => s).Where(predicate);
         public async Task<List<T>> ToListAsync()
         {
+            Network();
             var r = await http.GetAsync(url);
             r.EnsureSuccessStatusCode();
             return JsonConvert.DeserializeObject<List<T>>(await r.Content.ReadAsStringAsync());
         }
         public Task InsertAsync(T item) { Ids.Ensure(item); return Send(HttpMethod.Post, url, item); }
         public Task UpdateAsync(T item) => Send(HttpMethod.Patch, url + "/" + Uri.EscapeDataString(Ids.Get(item)), item);
+        // A phone without a network fails every request, as a real one does.
+        static void Network() { if (!Android.Phone.Online) throw new HttpRequestException("No network"); }
         async Task Send(HttpMethod method, string to, T item)
         {
+            Network();
             var body = new StringContent(JsonConvert.SerializeObject(item), Encoding.UTF8, "application/json");
             (await http.SendAsync(new HttpRequestMessage(method, to) { Content = body })).EnsureSuccessStatusCode();
         }
