@@ -26,7 +26,8 @@ namespace MelsaVex.Tests
             Tap("imgEvent");
             See("lblTitle: News" + Unique);
             var screen = Phone.Screen();
-            Assert.True(screen.IndexOf("lblWho: Message from Jordan Smith") < screen.IndexOf("lblWho: TORLELIN News"));
+            Assert.Contains("[0] lblWho: Message from Jordan Smith", screen);
+            Assert.Contains("lblWho: TORLELIN News | lblDate: " + DateTime.Now.AddDays(-1).ToString("dd MMM yyyy") + " | lblTitle: News" + Unique, screen);
             Assert.DoesNotContain("Old" + Unique, screen);
             Assert.DoesNotContain("Volunteer" + Unique, screen);
             Assert.DoesNotContain("Gone" + Unique, screen);
