@@ -67,6 +67,7 @@ namespace MelsaVex.Tests
             Settings(new Helper.Settings { Id = "s", AppVersion = 1, Caption = Unique });
             Start();
             WaitFor(() => Tools.electionType == Unique, "settings");
+            Phone.Idle();
             Assert.Null(Phone.Dialog);
 
             Settings(new Helper.Settings { Id = "s", AppVersion = 2 });
