@@ -1,6 +1,7 @@
 // Stand-in for Android.Views and Android.Widget: plain view objects built from the layout XML, no
 // drawing; taps are raised by the phone stand-in as a user's.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
@@ -62,13 +63,17 @@ namespace Android.Views
             return view;
         }
 
-        View Build(XElement element)
-        {
-            string name = element.Name.LocalName;
-            var type = typeof(View).Assembly.GetTypes().FirstOrDefault(t => typeof(View).IsAssignableFrom(t) &&
+        // Element name to view class, looked up once per name: every list row is inflated again.
+        static readonly ConcurrentDictionary<string, Type> types = new ConcurrentDictionary<string, Type>();
+
+        static Type ViewType(string name) =>
+            typeof(View).Assembly.GetTypes().FirstOrDefault(t => typeof(View).IsAssignableFrom(t) &&
                 (string.Equals(t.FullName, name, StringComparison.OrdinalIgnoreCase) || t.FullName == "Android.Widget." + name || t.FullName == "Android.Views." + name))
                 ?? throw new InvalidOperationException("unknown view element " + name);
-            var view = (View)Activator.CreateInstance(type, context);
+
+        View Build(XElement element)
+        {
+            var view = (View)Activator.CreateInstance(types.GetOrAdd(element.Name.LocalName, ViewType), context);
             var id = (string)element.Attribute(Context.Ns + "id");
             if (id != null) view.Id = Resources.IdOf(id.Substring(id.IndexOf('/') + 1));
             var text = (string)element.Attribute(Context.Ns + "text");
