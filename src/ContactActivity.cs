@@ -117,7 +117,7 @@ namespace MelsaVex
 			}
 			catch (Exception)
 			{
-
+				this.RunOnUiThread(() => Toast.MakeText(this, "Could not load contacts, check your connection", ToastLength.Short).Show());
 			}
 		}
 

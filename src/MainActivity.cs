@@ -262,6 +262,7 @@ namespace MelsaVex
             if (!isView)
             {
                 Toast.MakeText(this, "Election Result is not Currently Available", ToastLength.Long).Show();
+                return;
             }
 
             var uri = Android.Net.Uri.Parse(pView);
@@ -325,7 +326,7 @@ namespace MelsaVex
             {
                 dialog.Dismiss();
 
-                Tools.newUpdate = false;
+                Tools.thisEdit = false;
             };
 
         }

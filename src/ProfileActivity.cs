@@ -122,15 +122,15 @@ namespace MelsaVex
             {
                 try
                 {
-                    // Image holds the photo as Base64 text. A decode failure is swallowed and the
-                    // image view is not updated.
+                    // Image holds the photo as Base64 text. A decode failure shows the default
+                    // picture, as a row without an image does.
                     byte[] imageBytes = Base64.Decode(item.Image, Base64Flags.Default);
                     imageView.SetImageBitmap(BitmapFactory.DecodeByteArray(imageBytes, 0, imageBytes.Length));
                     imageBytes = null;
                 }
                 catch
                 {
-
+                    imageView.SetImageResource(Resource.Drawable.pf_2);
                 }
                 finally
                 {
@@ -239,9 +239,19 @@ namespace MelsaVex
         private async void LoadProfile()
         {
             string profId = Tools.nowProfileID;
-            var profile = await DataTools.ProfileTable.Where(item => item.Id == profId).ToListAsync();
-            // This assumes a row with the id exists; an empty result makes profile[0] throw.
-            NgProfile prof = profile[0];
+            NgProfile prof;
+            // A failed query, or no row with the id, hides the loading label and shows a toast.
+            try
+            {
+                var profile = await DataTools.ProfileTable.Where(item => item.Id == profId).ToListAsync();
+                prof = profile[0];
+            }
+            catch
+            {
+                lblLoading.Visibility = ViewStates.Gone;
+                Toast.MakeText(this, "Could not load profile, check your connection", ToastLength.Short).Show();
+                return;
+            }
 
             // Set before getImage, which reads Tools.thisProfile both here and when called later
             // from the permission callback.

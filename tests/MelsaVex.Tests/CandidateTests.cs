@@ -75,6 +75,13 @@ namespace MelsaVex.Tests
                 Assert.DoesNotContain("lblLoading", Phone.Screen());
                 Back();
             }
+
+            Tools.nowProfileID = "gone" + Unique;
+            Phone.Run(() => Phone.Top.StartActivity(new Intent(Phone.Top, typeof(ProfileActivity))));
+            Phone.Idle();
+            Assert.Null(Phone.Crash);
+            Assert.Equal(new[] { "Could not load profile, check your connection" }, Phone.Toasts);
+            Assert.DoesNotContain("lblLoading", Phone.Screen());
         }
 
         [Fact]

@@ -105,7 +105,7 @@ namespace MelsaVex.Tests
             WaitFor(() => Tools.electionType == Unique, "settings");
             Tap("llResult");
             Assert.Equal(new[] { "Election Result is not Currently Available" }, Phone.Toasts);
-            Assert.Equal(new[] { url }, Phone.Opened);
+            Assert.Empty(Phone.Opened);
         }
 
         [Fact]
