@@ -190,25 +190,25 @@ namespace MelsaVex
                 this.OnBackPressed();
             };
             rlRoot = FindViewById<RelativeLayout>(Resource.Id.rlRoot);
-            TextView btnManifesto = FindViewById<TextView>(Resource.Id.lblAbout);
+            TextView btnAbout = FindViewById<TextView>(Resource.Id.lblAbout);
 
-            btnManifesto.Click += (s, arg) =>
+            btnAbout.Click += (s, arg) =>
             {
                 // AboutActivity gets no extras. Before it is started, these static fields are set:
                 // thisAbout picks the page, and thisEvent is cleared.
                 Tools.thisAbout = "About";
                 Tools.thisEvent = null;
-                var IntentManfesto = new Intent(this, typeof(AboutActivity));
-                StartActivity(IntentManfesto);
+                var intentAbout = new Intent(this, typeof(AboutActivity));
+                StartActivity(intentAbout);
             };
-            TextView btnAbout = FindViewById<TextView>(Resource.Id.lblManifesto);
+            TextView btnManifesto = FindViewById<TextView>(Resource.Id.lblManifesto);
 
-            btnAbout.Click += (s, arg) =>
+            btnManifesto.Click += (s, arg) =>
             {
                 Tools.thisAbout = "Manifesto";
                 Tools.thisEvent = null;
-                var IntentAbout = new Intent(this, typeof(AboutActivity));
-                StartActivity(IntentAbout);
+                var intentManifesto = new Intent(this, typeof(AboutActivity));
+                StartActivity(intentManifesto);
             };
 
             lblFund = FindViewById<TextView>(Resource.Id.lblFund);
