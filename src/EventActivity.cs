@@ -18,7 +18,7 @@ namespace MelsaVex
     public class EventActivity : Activity
     {
         private EventAdapter adapter;
-        private ListView lvOffice;
+        private ListView lvEvents;
         private TextView lblNoData;
         private Tools tool;
         private LinearLayout llPB;
@@ -44,10 +44,10 @@ namespace MelsaVex
             Tools.CNotify = 0;
             Tools.DoBadge(this);
 
-            lvOffice = FindViewById<ListView>(Resource.Id.listView);
+            lvEvents = FindViewById<ListView>(Resource.Id.listView);
             adapter = new EventAdapter(this, Resource.Layout.Event_Row);
-            lvOffice.Adapter = adapter;
-            lvOffice.ItemClick += LvOffice_ItemClick;
+            lvEvents.Adapter = adapter;
+            lvEvents.ItemClick += LvEvents_ItemClick;
             
             llPB.Visibility = ViewStates.Visible;
             // The refresh runs off the UI thread; every view change inside it goes through
@@ -58,15 +58,14 @@ namespace MelsaVex
             }).Start();
         }
 
-        private void LvOffice_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
+        private void LvEvents_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            var listView = sender as ListView;
             // The tapped row is handed to the detail screen through the static Tools.thisEvent;
             // thisProfile is cleared so that screen shows this event.
             Tools.thisEvent = adapter.items[e.Position];
             Tools.thisProfile = null;
-            Intent a = new Intent(this, typeof(AboutActivity));
-            StartActivity(a);
+            Intent intent = new Intent(this, typeof(AboutActivity));
+            StartActivity(intent);
         }
 
         private async Task OnRefresh()
@@ -90,10 +89,9 @@ namespace MelsaVex
                         // later than the saved mark are pulled; with no tags enabled the list is
                         // empty and nothing is fetched.
                         var updatedEvents = await DataTools.oEventTable.Where(item => tags.Contains(item.Type) && item.UpdateDate > dat).ToListAsync();
-                        List<NgEvent> currentEvents = new List<NgEvent>(updatedEvents);
-                        if (currentEvents.Count > 0)
+                        if (updatedEvents.Count > 0)
                         {
-                            foreach (NgEvent current in currentEvents)
+                            foreach (NgEvent current in updatedEvents)
                             {
                                 // Tracks the highest UpdateDate seen so the next refresh asks only
                                 // for newer rows, e.g. rows at 1500 and 1800 over a mark of 1000
@@ -129,11 +127,10 @@ namespace MelsaVex
                     lblNoData.Visibility = ViewStates.Gone;
                 });
 
-                List<NgEvent> items = new List<NgEvent>();
                 // The list is filled from the local store, not from the fetched rows, so it still
                 // shows when offline; rows flagged IsDeleted are left out and the newest EventDate
                 // comes first.
-                items = await DataTools.EventTable.Where(item => !item.IsDeleted).OrderByDescending(x => x.EventDate).ToListAsync();
+                List<NgEvent> items = await DataTools.EventTable.Where(item => !item.IsDeleted).OrderByDescending(x => x.EventDate).ToListAsync();
 
                 if (items.Count > 0)
                 {
@@ -264,26 +261,26 @@ namespace MelsaVex
             {
                 // "FCT" is shown without the " State" suffix, so "Lagos" becomes "TORLELIN Lagos
                 // State Chapter" and "FCT" becomes "TORLELIN FCT Chapter".
-                string sst = type == "FCT" ? "FCT" : type + " State";
-                who = "TORLELIN " + sst + " Chapter";
+                string state = type == "FCT" ? "FCT" : type + " State";
+                who = "TORLELIN " + state + " Chapter";
             }
 
             row.FindViewById<TextView>(Resource.Id.lblTitle).Text = ev.Title;
             row.FindViewById<TextView>(Resource.Id.lblWho).Text = who;
             row.FindViewById<TextView>(Resource.Id.lblDesc).Text = ev.Description;
 
-            var x = "";
+            var date = "";
             // Events dated today show only their time, such as "3:05 PM"; any other day shows the
             // date, such as "07 Mar 2018".
             if (ev.EventDate.Date != DateTime.Now.Date)
             {
-                x = ev.EventDate.ToString("dd MMM yyyy");
+                date = ev.EventDate.ToString("dd MMM yyyy");
             }
             else
             {
-                x = ev.EventDate.ToString("h:mm tt");
+                date = ev.EventDate.ToString("h:mm tt");
             }
-            row.FindViewById<TextView>(Resource.Id.lblDate).Text = x;
+            row.FindViewById<TextView>(Resource.Id.lblDate).Text = date;
 
             var imgV = row.FindViewById<ImageView>(Resource.Id.imgEvent);
             // The image is hidden first because recycled rows may still show a picture from an
