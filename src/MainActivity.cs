@@ -103,15 +103,15 @@ namespace MelsaVex
             ImageView imgEvent = FindViewById<ImageView>(Resource.Id.imgEvent);
             imgEvent.Click += (s, arg) =>
             {
-                Intent intent6 = new Intent(this, typeof(EventActivity));
-                StartActivity(intent6);
+                Intent intent = new Intent(this, typeof(EventActivity));
+                StartActivity(intent);
             };
 
             lblMessage = FindViewById<TextView>(Resource.Id.lblMessage);
             lblMessage.Click += (s, arg) =>
             {
-                Intent intent2 = new Intent(this, typeof(EventActivity));
-                StartActivity(intent2);
+                Intent intent = new Intent(this, typeof(EventActivity));
+                StartActivity(intent);
             };
 
             llRoot = FindViewById<LinearLayout>(Resource.Id.llRoot);
@@ -125,8 +125,8 @@ namespace MelsaVex
                 Tools.nowOffice = "President";
                 Tools.nowState = "Nigeria";
                 Tools.allState = null;
-                Intent intent4 = new Intent(this, typeof(OfficeActivity));
-                StartActivity(intent4);
+                Intent intent = new Intent(this, typeof(OfficeActivity));
+                StartActivity(intent);
             };
 
             LinearLayout llResult = FindViewById<LinearLayout>(Resource.Id.llResult);
@@ -166,8 +166,8 @@ namespace MelsaVex
                 }
             };
 
-            LinearLayout isreporter = FindViewById<LinearLayout>(Resource.Id.llreporter);
-            isreporter.Click += (s, arg) =>
+            LinearLayout llReporter = FindViewById<LinearLayout>(Resource.Id.llreporter);
+            llReporter.Click += (s, arg) =>
             {
                 // A reporter counts as registered only when both AgentID and AgentName are
                 // non-empty. If either is missing, registration starts again in create mode.
@@ -474,7 +474,6 @@ namespace MelsaVex
         /// </summary>
         private void SendNotification()
         {
-            Tools tool = new Tools();
             Tools.CNotify = 1;
             Tools.DoBadge(this);
 
@@ -505,20 +504,20 @@ namespace MelsaVex
         {
             if (e.Item.TitleFormatted.ToString() == "Notification Settings")
             {
-                Intent intent2 = new Intent(this, typeof(NotificationActivity));
-                StartActivity(intent2);
+                Intent intent = new Intent(this, typeof(NotificationActivity));
+                StartActivity(intent);
             }
             else if (e.Item.TitleFormatted.ToString() == "TORLELIN Constitution")
             {
                 Tools.thisText = "Constitution";
-                Intent intent2 = new Intent(this, typeof(ConstitutionActivity));
-                StartActivity(intent2);
+                Intent intent = new Intent(this, typeof(ConstitutionActivity));
+                StartActivity(intent);
             }
             else if (e.Item.TitleFormatted.ToString() == "TORLELIN Manifesto")
             {
                 Tools.thisText = "Manifesto";
-                Intent intent2 = new Intent(this, typeof(ConstitutionActivity));
-                StartActivity(intent2);
+                Intent intent = new Intent(this, typeof(ConstitutionActivity));
+                StartActivity(intent);
             }
             else if (e.Item.TitleFormatted.ToString() == "Tell a Friend via WhatsApp")
             {
@@ -564,8 +563,8 @@ namespace MelsaVex
             }
             else if (e.Item.TitleFormatted.ToString() == "My Inbox")
             {
-                Intent intent3 = new Intent(this, typeof(EventActivity));
-                this.StartActivity(intent3);
+                Intent intent = new Intent(this, typeof(EventActivity));
+                this.StartActivity(intent);
             }
         }
 
@@ -630,53 +629,50 @@ namespace MelsaVex
         {
             try
             {
-                // The query lambdas read values copied into rClass rather than oSettings, so the
+                // The query lambdas read values copied into filter rather than oSettings, so the
                 // filter is built from plain values.
-                var rClass = new { office = "", date = (long)0, state = "" };
-                var oSetList = await DataTools.OfficeSetTable.ToListAsync();
-                var oSetList1 = oSetList as List<NgOfficeSet>;
-
-                var settList = new List<NgOfficeSet>(oSetList1);
+                var filter = new { office = "", date = (long)0, state = "" };
+                var settList = await DataTools.OfficeSetTable.ToListAsync();
                 if (settList.Count > 0)
                 {
                     foreach (var oSettings in settList)
                     {
-                        rClass = new { office = oSettings.Type, date = oSettings.UpdateDate, state = oSettings.State };
+                        filter = new { office = oSettings.Type, date = oSettings.UpdateDate, state = oSettings.State };
 
-                        var oList = new List<NgProfile>();
+                        List<NgProfile> oList;
 
                         // Governor profiles are fetched for every state; the state filter applies
                         // only to other offices.
-                        if (rClass.office == "Governor")
+                        if (filter.office == "Governor")
                         {
                             oList = await DataTools.oProfileTable
-                                .Where(item => item.Office == rClass.office && item.UpdateDate > rClass.date)
+                                .Where(item => item.Office == filter.office && item.UpdateDate > filter.date)
                                 .ToListAsync();
                         }
                         else
                         {
                             oList = await DataTools.oProfileTable.Where(
-                                item => item.State == rClass.state && item.Office == rClass.office &&
-                                item.UpdateDate > rClass.date)
+                                item => item.State == filter.state && item.Office == filter.office &&
+                                item.UpdateDate > filter.date)
                                 .ToListAsync();
                         }
 
                         if (oList.Count > 0)
                         {
-                            foreach (var olist in oList)
+                            foreach (var profile in oList)
                             {
 
                                 // Upsert by Id: insert when no local row has this Id, otherwise
                                 // overwrite it.
-                                var tent = await DataTools.ProfileTable.Where(x => x.Id == olist.Id)
+                                var existing = await DataTools.ProfileTable.Where(x => x.Id == profile.Id)
                                     .ToListAsync();
-                                if (tent.Count == 0)
+                                if (existing.Count == 0)
                                 {
-                                    await DataTools.ProfileTable.InsertAsync(olist);
+                                    await DataTools.ProfileTable.InsertAsync(profile);
                                 }
                                 else
                                 {
-                                    await DataTools.ProfileTable.UpdateAsync(olist);
+                                    await DataTools.ProfileTable.UpdateAsync(profile);
                                 }
                             }
 
@@ -684,8 +680,7 @@ namespace MelsaVex
                             // profiles at 120 and 340 store 340, and the next run asks only for
                             // rows above 340. It moves only after every upsert in the batch has
                             // finished.
-                            var LDate = oList.OrderByDescending(x => x.UpdateDate).FirstOrDefault().UpdateDate;
-                            oSettings.UpdateDate = LDate;
+                            oSettings.UpdateDate = oList.OrderByDescending(x => x.UpdateDate).FirstOrDefault().UpdateDate;
                             await DataTools.OfficeSetTable.UpdateAsync(oSettings);
                         }
                     }
@@ -702,24 +697,22 @@ namespace MelsaVex
         {
             try
             {
-                var oList = new List<NgContacts>();
-
-                oList = await DataTools.oContactTable.ToListAsync();
+                var oList = await DataTools.oContactTable.ToListAsync();
 
                 if (oList.Count > 0)
                 {
-                    foreach (var olist in oList)
+                    foreach (var contact in oList)
                     {
 
-                        var tent = await DataTools.ContactTable.Where(x => x.Id == olist.Id)
+                        var existing = await DataTools.ContactTable.Where(x => x.Id == contact.Id)
                             .ToListAsync();
-                        if (tent.Count == 0)
+                        if (existing.Count == 0)
                         {
-                            await DataTools.ContactTable.InsertAsync(olist);
+                            await DataTools.ContactTable.InsertAsync(contact);
                         }
                         else
                         {
-                            await DataTools.ContactTable.UpdateAsync(olist);
+                            await DataTools.ContactTable.UpdateAsync(contact);
                         }
                     }
                 }
@@ -740,7 +733,6 @@ namespace MelsaVex
 
                 var tags = new List<string>();
 
-                Tools tool = new Tools();
                 tool.SavePreference(this, "PushToken", token);
 
                 // Message, News and Events are on by default: an unset preference is stored as
@@ -843,10 +835,7 @@ namespace MelsaVex
         {
             try
             {
-                var oSetList = await DataTools.oSettingsTable.ToListAsync();
-                var oSetList1 = oSetList as List<Settings>;
-
-                var settList = new List<Settings>(oSetList1);
+                var settList = await DataTools.oSettingsTable.ToListAsync();
                 if (settList.Count > 0)
                 {
                     pView = settList[0].Event;
