@@ -39,11 +39,10 @@ namespace MelsaVex
             if (Model.Tools.thisText == "Manifesto")
                 FileName = "Manifesto.txt";
 
-            var assets = this.Assets;
             string text;
             // The whole asset is read on the UI thread before display. Disposing the reader also
             // closes the asset stream.
-            using (var sr = new StreamReader(assets.Open(FileName)))
+            using (var sr = new StreamReader(Assets.Open(FileName)))
             {
                 text = sr.ReadToEnd();
             }

@@ -75,19 +75,18 @@ namespace MelsaVex
 
 			// The delegate is async, so the thread can end at the first await, before the query
 			// returns. Results reach the views only through RunOnUiThread in OnRefresh.
-			ThreadStart listChats = async delegate {
+			ThreadStart loadContacts = async delegate {
 				await OnRefresh();
 			};
-			new Thread(listChats).Start();
+			new Thread(loadContacts).Start();
 		}
 		async Task OnRefresh()
 		{
 			try
 			{
-				List<NgContacts> list = new List<NgContacts>();
 				// Only rows for this state that are not flagged deleted are fetched, and only the
 				// first is shown. With no match, the labels keep their layout contents.
-				list = await DataTools.ContactTable.Where(item => item.State == state && !item.IsDeleted).ToListAsync();
+				List<NgContacts> list = await DataTools.ContactTable.Where(item => item.State == state && !item.IsDeleted).ToListAsync();
 				if (list.Count > 0)
 				{
 					this.RunOnUiThread(() =>
