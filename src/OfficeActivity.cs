@@ -52,30 +52,28 @@ namespace MelsaVex
 
         private async Task OnRefresh()
         {
-            string st = state;
-            List<string> offs = offices;
             try
             {
-                foreach (string office in offs)
+                foreach (string office in offices)
                 {
                     // The NgOfficeSet row holds the mark and lets MainActivity.DataUpdate refresh
                     // this office and state at start-up.
-                    var sets = await DataTools.OfficeSetTable.Where(x => x.Type == office && x.State == st).ToListAsync();
+                    var sets = await DataTools.OfficeSetTable.Where(x => x.Type == office && x.State == state).ToListAsync();
                     NgOfficeSet set = sets.FirstOrDefault();
                     if (set == null)
                     {
-                        set = new NgOfficeSet { Type = office, State = st, UpdateDate = 0 };
+                        set = new NgOfficeSet { Type = office, State = state, UpdateDate = 0 };
                         await DataTools.OfficeSetTable.InsertAsync(set);
                     }
                     if (!tool.CheckInternetConnection()) continue;
 
                     long mark = set.UpdateDate;
-                    var oList = await DataTools.oProfileTable.Where(item => item.Office == office && item.State == st && item.UpdateDate > mark).ToListAsync();
+                    var oList = await DataTools.oProfileTable.Where(item => item.Office == office && item.State == state && item.UpdateDate > mark).ToListAsync();
                     if (oList.Count == 0) continue;
                     foreach (var p in oList)
                     {
-                        var tent = await DataTools.ProfileTable.Where(x => x.Id == p.Id).ToListAsync();
-                        if (tent.Count == 0)
+                        var existing = await DataTools.ProfileTable.Where(x => x.Id == p.Id).ToListAsync();
+                        if (existing.Count == 0)
                             await DataTools.ProfileTable.InsertAsync(p);
                         else
                             await DataTools.ProfileTable.UpdateAsync(p);
@@ -89,9 +87,9 @@ namespace MelsaVex
 
             try
             {
-                var items = await DataTools.ProfileTable.Where(item => item.State == st && offs.Contains(item.Office)).ToListAsync();
+                var items = await DataTools.ProfileTable.Where(item => item.State == state && offices.Contains(item.Office)).ToListAsync();
                 // Grouped in the order of the offices list.
-                items = items.OrderBy(x => offs.IndexOf(x.Office)).ToList();
+                items = items.OrderBy(x => offices.IndexOf(x.Office)).ToList();
                 RunOnUiThread(() =>
                 {
                     adapter.Clear();
