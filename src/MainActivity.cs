@@ -629,15 +629,14 @@ namespace MelsaVex
         {
             try
             {
-                // The query lambdas read values copied into filter rather than oSettings, so the
-                // filter is built from plain values.
-                var filter = new { office = "", date = (long)0, state = "" };
                 var settList = await DataTools.OfficeSetTable.ToListAsync();
                 if (settList.Count > 0)
                 {
                     foreach (var oSettings in settList)
                     {
-                        filter = new { office = oSettings.Type, date = oSettings.UpdateDate, state = oSettings.State };
+                        // The query lambdas read values copied into filter rather than oSettings,
+                        // so the filter is built from plain values.
+                        var filter = new { office = oSettings.Type, date = oSettings.UpdateDate, state = oSettings.State };
 
                         List<NgProfile> oList;
 
